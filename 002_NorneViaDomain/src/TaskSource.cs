@@ -1,7 +1,7 @@
 namespace NorneVia.Domain;
 
-/// <summary>How a run's prompt was supplied.</summary>
-public enum TaskSourceKind { Inline, File }
+/// <summary>Where a source of a run's input lives: a web address or an uploaded file.</summary>
+public enum TaskSourceKind { Url, FilePath }
 
-/// <summary>A run's prompt: inline text or a task file.</summary>
+/// <summary>A source of a run's input: a URL or the path of an uploaded file.</summary>
 public sealed record TaskSource(TaskSourceKind Kind, string Value);

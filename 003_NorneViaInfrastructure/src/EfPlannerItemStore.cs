@@ -23,7 +23,7 @@ public sealed class EfPlannerItemStore : IPlannerItemStore
     public async Task<IReadOnlyList<PlannerItem>> ListForUserAsync(Guid? teamId, Guid userId, CancellationToken ct = default) =>
         await _db.PlannerItems
             .Where(p =>
-                (p.Visibility == PlannerVisibility.Shared && (teamId == null || p.TeamId == teamId)) ||
+                (p.Visibility == PlannerVisibility.Team && (teamId == null || p.TeamId == teamId)) ||
                 (p.Visibility == PlannerVisibility.Personal && p.UserId == userId))
             .OrderBy(p => p.DueDate)
             .ToListAsync(ct);

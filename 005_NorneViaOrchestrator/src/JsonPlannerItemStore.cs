@@ -55,7 +55,7 @@ public sealed class JsonPlannerItemStore : IPlannerItemStore
         return all
             .Where(p =>
                 // Team-Items des Teams, sofern User Mitglied ist (hier: teamId stimmt)
-                (p.Visibility == PlannerVisibility.TeamShared && teamId is not null && p.TeamId == teamId) ||
+                (p.Visibility == PlannerVisibility.Team && teamId is not null && p.TeamId == teamId) ||
                 // Persönliche Items nur des eigenen Users
                 (p.Visibility == PlannerVisibility.Personal && p.UserId == userId))
             .OrderBy(p => p.DueDate)

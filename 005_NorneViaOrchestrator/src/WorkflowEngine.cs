@@ -87,7 +87,7 @@ namespace NorneVia.Orchestrator
                     var placeholder = run.Executions.First(e => e.PlannedCapabilityId == step.Id);
 
                     // Skip steps that already finished
-                    if (placeholder.Status is ExecutionStatus.Succeeded
+                    if (placeholder.Status is ExecutionStatus.Completed
                                            or ExecutionStatus.Failed
                                            or ExecutionStatus.Skipped)
                         continue;
@@ -98,7 +98,7 @@ namespace NorneVia.Orchestrator
                         placeholder.Status   = ExecutionStatus.WaitingForConfirmation;
                         placeholder.StartedAt ??= DateTimeOffset.UtcNow;
                         // The method returns here and leaves the run in WaitingForApproval. The
-                        // skip check above only passes Succeeded, Failed or Skipped. This
+                        // skip check above only passes Completed, Failed or Skipped. This
                         // placeholder must therefore be moved to one of those states before
                         // RunAsync is called again, or the run pauses at this gate a second time.
                         run.State            = RunState.WaitingForApproval;

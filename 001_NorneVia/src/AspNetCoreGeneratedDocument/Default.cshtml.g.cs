@@ -1,5 +1,7 @@
 #pragma warning disable 1591
 
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Pages_Shared_Components_AdminOverview_Default), @"mvc.1.0.view", @"/Pages/Shared/Components/AdminOverview/Default.cshtml")]
+
 namespace AspNetCoreGeneratedDocument
 {
     #line default

@@ -1,5 +1,7 @@
 #pragma warning disable 1591
 
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Pages_Appearance_Index), @"mvc.1.0.razor-page", @"/Pages/Appearance/Index.cshtml")]
+
 namespace AspNetCoreGeneratedDocument
 {
     #line default

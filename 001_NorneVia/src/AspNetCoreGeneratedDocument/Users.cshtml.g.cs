@@ -1,5 +1,7 @@
 #pragma warning disable 1591
 
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Pages_Admin_Users), @"mvc.1.0.razor-page", @"/Pages/Admin/Users.cshtml")]
+
 namespace AspNetCoreGeneratedDocument
 {
     #line default

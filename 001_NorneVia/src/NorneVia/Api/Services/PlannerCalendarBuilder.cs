@@ -3,11 +3,20 @@ using NorneVia.Domain;
 
 namespace NorneVia.Api.Services;
 
-public static class PlannerCalendarBuilder
+public sealed class PlannerCalendarBuilder
 {
-    public static CalendarMonth Build(IReadOnlyList<PlannerItem> items, int year, int month)
+    /// <summary>The month to show: the given date, else the given month and year, else today.</summary>
+    public static DateOnly ResolveAnchor(DateOnly? date, int? month, int? year) =>
+        date ?? (month is >= 1 and <= 12 && year is >= 1 and <= 9999
+            ? new DateOnly(year.Value, month.Value, 1)
+            : DateOnly.FromDateTime(DateTime.Now));
+
+    public CalendarMonth BuildForAnchor(DateOnly anchor, DateOnly today, IReadOnlyList<PlannerItem>? items = null) =>
+        Build(items ?? [], anchor.Year, anchor.Month, today);
+
+    public static CalendarMonth Build(IReadOnlyList<PlannerItem> items, int year, int month, DateOnly? currentDay = null)
     {
-        var today = DateOnly.FromDateTime(DateTime.UtcNow);
+        var today = currentDay ?? DateOnly.FromDateTime(DateTime.UtcNow);
 
         var firstOfMonth = new DateOnly(year, month, 1);
         // Last day of the month is the day before the next month's first; AddMonths rolls December
@@ -59,7 +68,9 @@ public static class PlannerCalendarBuilder
             Month: month,
             MonthLabel: monthLabel,
             WeekdayHeaders: BuildWeekdayHeaders(),
-            Weeks: weeks);
+            Weeks: weeks,
+            GridStart: new DateTimeOffset(gridStart.ToDateTime(TimeOnly.MinValue), TimeSpan.Zero),
+            GridEndExclusive: new DateTimeOffset(gridEnd.AddDays(1).ToDateTime(TimeOnly.MinValue), TimeSpan.Zero));
     }
 
     private static List<string> BuildWeekdayHeaders()
@@ -90,5 +101,7 @@ public static class PlannerCalendarBuilder
         int Month,
         string MonthLabel,
         IReadOnlyList<string> WeekdayHeaders,
-        IReadOnlyList<CalendarWeek> Weeks);
+        IReadOnlyList<CalendarWeek> Weeks,
+        DateTimeOffset GridStart,
+        DateTimeOffset GridEndExclusive);
 }

@@ -8,13 +8,13 @@ using Microsoft.Extensions.Localization;
 using NorneVia.Api.Pages.Shared;
 using NorneVia.Api.Services;
 using NorneVia.Domain;
-using NorneVia.Infrastructure.Data;
+using NorneVia.Infrastructure;
 
 namespace NorneVia.Api.Pages.Planner;
 
 [Authorize]
 public class IndexModel(
-    ApplicationDbContext db,
+    NorneViaDbContext db,
     PlannerCalendarBuilder calendarBuilder,
     UserActionContext actionContext,
     IStringLocalizer<SharedResource> L) : BaseNorneViaPageModel(actionContext, L)
@@ -28,7 +28,7 @@ public class IndexModel(
     public async Task OnGetAsync(DateOnly? date = null, int? month = null, int? year = null)
         => await LoadAsync(date, month, year);
 
-    public async Task<IActionResult> OnPostToggleDoneAsync(int itemId, DateOnly? date = null, int? month = null, int? year = null)
+    public async Task<IActionResult> OnPostToggleDoneAsync(Guid itemId, DateOnly? date = null, int? month = null, int? year = null)
     {
         // A null result means the item is missing or another user's personal item. The handler
         // then saves nothing and just redirects.
@@ -39,7 +39,7 @@ public class IndexModel(
         return RedirectToPage("Index", new { date, month, year });
     }
 
-    public async Task<IActionResult> OnPostDeleteAsync(int itemId, DateOnly? date = null, int? month = null, int? year = null)
+    public async Task<IActionResult> OnPostDeleteAsync(Guid itemId, DateOnly? date = null, int? month = null, int? year = null)
     {
         var item = await FindVisibleItemAsync(itemId);
         if (item != null) db.PlannerItems.Remove(item);
@@ -51,7 +51,7 @@ public class IndexModel(
     /// Team items are visible to every user and Personal items only to their owner. LoadAsync
     /// repeats this predicate, so keep the two in step.
     /// </summary>
-    private Task<PlannerItem?> FindVisibleItemAsync(int itemId)
+    private Task<PlannerItem?> FindVisibleItemAsync(Guid itemId)
         => db.PlannerItems.FirstOrDefaultAsync(i => i.Id == itemId
             && (i.Visibility == PlannerVisibility.Team
                 || (i.Visibility == PlannerVisibility.Personal
@@ -93,6 +93,7 @@ public class IndexModel(
         var calendarItems = items.Where(i => i.DueDate != null
             && i.DueDate >= ToReference(gridStart)
             && i.DueDate < ToReference(gridEndExclusive)).ToList();
+        Calendar = calendarBuilder.BuildForAnchor(anchor, today, calendarItems);
 
         static DateTimeOffset ToReference(DateTime utc)
             => new DateTimeOffset(utc, TimeSpan.Zero);

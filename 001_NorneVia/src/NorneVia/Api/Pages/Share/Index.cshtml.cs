@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
+using NorneVia.Api.Services;
 
 namespace NorneVia.Api.Pages.Share;
 

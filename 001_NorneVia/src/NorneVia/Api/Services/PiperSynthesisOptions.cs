@@ -1,0 +1,6 @@
+namespace NorneVia.Api.Services;
+
+/// <summary>Per-call voice preferences for speech synthesis.</summary>
+public sealed class PiperSynthesisOptions
+{
+}

@@ -1,0 +1,6 @@
+namespace NorneVia.Api.Services;
+
+/// <summary>Per-call Whisper settings for speech transcription.</summary>
+public sealed class WhisperTranscriptionOptions
+{
+}

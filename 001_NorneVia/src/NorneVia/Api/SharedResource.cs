@@ -1,0 +1,6 @@
+namespace NorneVia.Api;
+
+/// <summary>Marker type of the shared German UI texts in Resources/SharedResource.resx.</summary>
+public sealed class SharedResource
+{
+}

@@ -1,0 +1,6 @@
+namespace NorneVia.Domain;
+
+public enum AgentModality
+{
+    Llm
+}

@@ -1,0 +1,3 @@
+namespace NorneVia.Core;
+
+public sealed record EmailAttachment(string FileName, byte[] Content, string MimeType);

@@ -1,0 +1,7 @@
+namespace NorneVia.Core;
+
+public interface ILlmProvider
+{
+    string Name { get; }
+    Task<LlmResponse> CompleteAsync(LlmRequest request, CancellationToken ct = default);
+}

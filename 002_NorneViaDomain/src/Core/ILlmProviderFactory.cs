@@ -1,0 +1,8 @@
+using NorneVia.Domain;
+
+namespace NorneVia.Core;
+
+public interface ILlmProviderFactory
+{
+    ILlmProvider Create(AiAgent agent);
+}

@@ -1,0 +1,3 @@
+namespace NorneVia.Core;
+
+public sealed record LlmResponse(string Content, int InputTokens, int OutputTokens);

@@ -1,0 +1,8 @@
+namespace NorneVia.Domain;
+
+public enum PlannerPriority
+{
+    Low,
+    Medium,
+    High
+}

@@ -1,0 +1,3 @@
+namespace NorneVia.Domain;
+
+public sealed record PromptTemplate(string Icon, string Title, string Prompt);

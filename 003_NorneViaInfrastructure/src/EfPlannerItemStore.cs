@@ -17,7 +17,7 @@ public sealed class EfPlannerItemStore : IPlannerItemStore
         _db.PlannerItems.FirstOrDefaultAsync(p => p.Id == id, ct);
 
     /// <summary>
-    /// Shared items are filtered by team unless teamId is null, then shared items of all teams
+    /// Team items are filtered by team unless teamId is null, then team items of all teams
     /// match; personal items only ever match their own user.
     /// </summary>
     public async Task<IReadOnlyList<PlannerItem>> ListForUserAsync(Guid? teamId, Guid userId, CancellationToken ct = default) =>

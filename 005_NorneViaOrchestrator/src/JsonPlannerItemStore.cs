@@ -50,7 +50,7 @@ public sealed class JsonPlannerItemStore : IPlannerItemStore
     public async Task<IReadOnlyList<PlannerItem>> ListForUserAsync(Guid? teamId, Guid userId, CancellationToken ct = default)
     {
         var all = await LoadAllAsync(ct);
-        // Team-shared items need a non-null teamId; a personal item is returned only to its own
+        // Team items need a non-null teamId; a personal item is returned only to its own
         // owner, whatever its TeamId.
         return all
             .Where(p =>

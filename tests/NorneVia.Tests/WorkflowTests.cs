@@ -128,6 +128,34 @@ public sealed class WorkflowTests
         Assert.Equal(1, search.Calls);
     }
 
+    private sealed class FakeResolver : ITeamLlmFallbackResolver
+    {
+        public Task<(ILlmProvider Provider, string Model)> ResolveAsync(Guid? teamId, CancellationToken ct = default) =>
+            Task.FromResult<(ILlmProvider, string)>((new FakeLlmProvider(), "fake-model"));
+    }
+
+    [Fact]
+    public async Task Each_llm_step_type_and_generate_format_gets_the_system_prompt_of_its_kind()
+    {
+        var run = new TaskRun { Request = new TaskRequest { Prompt = "Solarstrom" } };
+        run.Executions.Add(new CapabilityExecution { Status = ExecutionStatus.Completed, Label = "Vorher", Output = "Vorarbeit" });
+        async Task<string> OutputAsync(CapabilityType type, string? format = null) =>
+            (await new LlmCapability(type, new FakeResolver()).ExecuteAsync(Step(1, type, "Schritt", format), run)).Output!;
+
+        Assert.StartsWith("## Suchergebnisse: Solarstrom", await OutputAsync(CapabilityType.Search));
+        Assert.StartsWith("## Extrahierte Informationen: Solarstrom", await OutputAsync(CapabilityType.Extract));
+        Assert.StartsWith("## Synthese: Solarstrom", await OutputAsync(CapabilityType.Synthesize));
+        Assert.StartsWith("## Review: Solarstrom", await OutputAsync(CapabilityType.Review));
+        Assert.StartsWith("```csharp", await OutputAsync(CapabilityType.Generate, "code"));
+        Assert.StartsWith("<!DOCTYPE html>", await OutputAsync(CapabilityType.Generate, "HTML"));
+        Assert.StartsWith("# Bericht: Solarstrom", await OutputAsync(CapabilityType.Generate, "report"));
+        Assert.Contains("## Folie 1: Einleitung", await OutputAsync(CapabilityType.Generate, "slides"));
+        Assert.StartsWith("# Solarstrom\n\n## Einleitung", await OutputAsync(CapabilityType.Generate));
+
+        var result = await new LlmCapability(CapabilityType.Search, new FakeResolver()).ExecuteAsync(Step(1, CapabilityType.Search, "Suchen"), run);
+        Assert.Equal(("fake-model", ("Task: Solarstrom\n\n## Vorher\nVorarbeit".Length) / 4), (result.UsedAgentName, result.InputTokens));
+    }
+
     private sealed class RecordingFactory : ILlmProviderFactory
     {
         public AiAgent? Last { get; private set; }

@@ -21,7 +21,7 @@ public sealed class PlannerItem
 
     public bool IsDone { get; set; }
     /// <summary>
-    /// Kept alongside IsDone; nothing here keeps the two consistent when IsDone changes.
+    /// Kept alongside IsDone; the planner's ToggleDone sets it on marking done and clears it on undoing.
     /// </summary>
     public DateTimeOffset? CompletedAt { get; set; }
 

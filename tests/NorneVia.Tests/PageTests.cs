@@ -282,6 +282,7 @@ public sealed class PageTests
         Assert.DoesNotContain("Teamtermin", page);
         var foreignNow = await app.WithAsync<NorneViaDbContext, PlannerItem?>(db => db.PlannerItems.FindAsync(foreign.Id).AsTask());
         Assert.False(foreignNow!.IsDone);
+        Assert.NotNull((await app.WithAsync<NorneViaDbContext, PlannerItem?>(db => db.PlannerItems.FindAsync(mine.Id).AsTask()))!.CompletedAt);
     }
 
     private static string DayCell(string page, string day)

@@ -33,7 +33,7 @@ public class IndexModel(
         // A null result means the item is missing or another user's personal item. The handler
         // then saves nothing and just redirects.
         var item = await FindVisibleItemAsync(itemId);
-        if (item != null) item.IsDone = !item.IsDone;
+        if (item != null) (item.IsDone, item.CompletedAt) = (!item.IsDone, item.IsDone ? null : DateTimeOffset.UtcNow);
         await db.SaveChangesAsync();
         // Passing date, month and year back keeps the user on the month they were viewing.
         return RedirectToPage("Index", new { date, month, year });

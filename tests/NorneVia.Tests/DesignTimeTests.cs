@@ -18,7 +18,7 @@ public sealed class DesignTimeTests
         while (!File.Exists(Path.Combine(root, "NorneVia.sln")))
             root = Path.GetDirectoryName(root)!;
         var before = Directory.GetCurrentDirectory();
-        Directory.SetCurrentDirectory(Path.Combine(root, "001_NorneVia", "src", "NorneVia", "NorneVia.Api"));
+        Directory.SetCurrentDirectory(Path.Combine(root, "src", "NorneVia.Api"));
         try
         {
             using var context = new DesignTimeDbContextFactory().CreateDbContext([]);

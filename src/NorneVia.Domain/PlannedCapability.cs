@@ -46,7 +46,7 @@ public sealed class PlannedCapability
     public Guid? AgentId { get; set; }
 
     /// <summary>
-    /// Name of the agent at a previous evolution, encoded to plain text.
+    /// Name of the agent as it was when the step was planned, kept as plain text.
     /// </summary>
     public string? AgentName { get; set; }
 
@@ -56,7 +56,7 @@ public sealed class PlannedCapability
     public Guid? EmailAccountId { get; set; }
 
     /// <summary>
-    /// Name of the account at a previous evolution, encoded to plain text.
+    /// Name of the account as it was when the step was planned, kept as plain text.
     /// </summary>
     public string? EmailAccountName { get; set; }
 
@@ -66,7 +66,7 @@ public sealed class PlannedCapability
     public Guid? AssignedUserId { get; set; }
 
     /// <summary>
-    /// Name of the user at a previous evolution, encoded to plain text.
+    /// Name of the user as it was when the step was planned, kept as plain text.
     /// </summary>
     public string? AssignedUserName { get; set; }
 
@@ -76,7 +76,7 @@ public sealed class PlannedCapability
     public Guid? AssignedFunctionalRoleId { get; set; }
 
     /// <summary>
-    /// Name of the functional role at a previous evolution, encoded to plain text.
+    /// Name of the functional role as it was when the step was planned, kept as plain text.
     /// </summary>
     public string? AssignedFunctionalRoleName { get; set; }
 }

@@ -52,10 +52,8 @@ public sealed class PromptAnalysis
     /// Whether the task should run on a schedule; SuggestedInterval carries the proposed interval
     /// as free text.
     /// </summary>
-    public bool RequiresScheduling
-                              { get; init; }
-    public string? SuggestedInterval
-                              { get; init; }
+    public bool RequiresScheduling { get; init; }
+    public string? SuggestedInterval { get; init; }
     public bool RequiresUrls { get; init; }
     public string? RequiresUrlsReason { get; init; }
     public bool RequiresFiles { get; init; }
@@ -94,10 +92,10 @@ public sealed class PromptAnalysis
 
         // From here each required kind is checked on its own, which covers a single requirement
         // and the case where both are demanded together.
-        var scrapeMissing = RequiresUrls && !hasUrl;
+        var urlMissing = RequiresUrls && !hasUrl;
         var fileMissing = RequiresFiles && !hasFile;
 
-        if (!scrapeMissing && !fileMissing)
+        if (!urlMissing && !fileMissing)
         {
             return null;
         }
@@ -106,7 +104,7 @@ public sealed class PromptAnalysis
         // one space.
         var missing = new List<string>();
 
-        if (scrapeMissing)
+        if (urlMissing)
         {
             missing.Add(RequiresUrlsReason
                 ?? "Der Prompt bezieht sich auf eine konkrete Webseite, aber es wurde keine URL angegeben.");

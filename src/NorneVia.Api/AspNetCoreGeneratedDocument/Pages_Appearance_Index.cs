@@ -83,12 +83,11 @@ namespace AspNetCoreGeneratedDocument
         {
             // The title is stored in ViewData before any output, so the layout can read it when it
             // renders around this body.
-            ViewData["Title"] = (object)T["Appearance_Heading"];
+            ViewData["Title"] = T["Appearance_Heading"];
             WriteLiteral("\n<div class=\"admin-page\">\n    ");
             // The overview component is awaited and written in place, so its markup always comes
             // before the quick-links partial.
-            global::Microsoft.AspNetCore.Html.IHtmlContent __tmp0 = await global::Microsoft.AspNetCore.Mvc.Rendering.ViewComponentHelperExtensions.InvokeAsync(Component, "AdminOverview");
-            Write(__tmp0);
+            Write(await Component.InvokeAsync("AdminOverview"));
             WriteLiteral("\n    ");
             // A self-closing tag has no body. The tag helper fills the content from the
             // _AdminQuickLinks partial.

@@ -77,7 +77,7 @@ namespace AspNetCoreGeneratedDocument
         {
             // The heading text is chosen once and stored as the title. The h1 below reuses it, so
             // page title and heading always match.
-            ViewData["Title"] = (object)(Model.IsEdit ? T["EmailAccounts_Heading_Edit"] : T["EmailAccounts_Heading_New"]);
+            ViewData["Title"] = Model.IsEdit ? T["EmailAccounts_Heading_Edit"] : T["EmailAccounts_Heading_New"];
             WriteLiteral("\n<div class=\"admin-page\">\n    <div class=\"admin-header\">\n        <h1 class=\"admin-heading\">");
 #nullable restore
             Write(ViewData["Title"]);

@@ -138,18 +138,18 @@ public sealed class PiperVoiceCatalogService
                 var id = entry.Name;
 
                 string language = "";
-                string name = "";
+                string languageName = "";
                 if (voiceValue.TryGetProperty("language", out var langEl))
                 {
                     if (langEl.TryGetProperty("code", out var code))
                         language = code.GetString() ?? "";
-                    name = language;
+                    languageName = language;
                     if (langEl.TryGetProperty("name_english", out var engName))
-                        name = engName.GetString() ?? language;
+                        languageName = engName.GetString() ?? language;
                 }
 
                 string quality = voiceValue.TryGetProperty("quality", out var q) ? q.GetString() ?? "" : "";
-                string displayName = voiceValue.TryGetProperty("name", out var n) ? n.GetString() ?? id : id;
+                string voiceName = voiceValue.TryGetProperty("name", out var n) ? n.GetString() ?? id : id;
                 // A missing num_speakers counts as one speaker; a non-integer value throws and
                 // drops this voice via the catch below.
                 int speakers = voiceValue.TryGetProperty("num_speakers", out var sp) ? sp.GetInt32() : 1;
@@ -162,9 +162,7 @@ public sealed class PiperVoiceCatalogService
                     foreach (var file in files.EnumerateObject())
                     {
                         var fileName = file.Name;
-                        // ".onnx.json" must be tested first, because such names would also match a
-                        // plain ".onnx" suffix check only if it came first; this order keeps the
-                        // two files apart.
+                        // The suffixes do not overlap: a ".onnx.json" name does not end in ".onnx".
                         if (fileName.EndsWith(".onnx.json", StringComparison.OrdinalIgnoreCase))
                             onnxJsonFile = fileName;
                         else if (fileName.EndsWith(".onnx", StringComparison.OrdinalIgnoreCase))
@@ -189,7 +187,7 @@ public sealed class PiperVoiceCatalogService
                 // "German – thorsten (high)".
                 list.Add(new PiperVoiceInfo(
                     Id: id,
-                    DisplayName: $"{name} – {displayName} ({quality})",
+                    DisplayName: $"{languageName} – {voiceName} ({quality})",
                     Language: language,
                     SizeBytes: sizeBytes,
                     OnnxUrl: BaseUrl + onnxFile,
